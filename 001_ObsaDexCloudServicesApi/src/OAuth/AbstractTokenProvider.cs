@@ -177,7 +177,7 @@ namespace ObsaDex.CloudServices.Api.OAuth
             // the status check.
             var error = AccessTokenErrorResponse.Parse(response.Content);
                 
-            if (error.Error == AccessTokenError.None)
+            if (error.Error == AccessTokenError.NotSet)
             {
                 return;
             }

@@ -21,7 +21,7 @@ namespace ObsaDex.CloudServices.Api.OAuth
             var error = JsonConvert.DeserializeObject<AccessTokenErrorResponse>(content);
 
             // Unknown or missing codes leave Error at its default, which HandleErrorsFromResponse
-            // compares against AccessTokenError.None.
+            // compares against AccessTokenError.NotSet.
             switch (error.ErrorRaw)
             {
                 case "invalid_request":

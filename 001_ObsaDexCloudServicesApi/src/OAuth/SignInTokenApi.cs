@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.Threading.Tasks;
 using RestSharp;
+using RestSharp.Authenticators;
 using ObsaDex.CloudServices.Api.Apis.Errors;
 using ObsaDex.CloudServices.Sdk.Common;
 

@@ -4,7 +4,7 @@ namespace ObsaDex.CloudServices.Api.Apis.AssetService {
     using System.Linq;
     using System.Threading.Tasks;
 
-    using RestSharp;
+    using global::RestSharp;
 
     using ObsaDex.CloudServices.Api.Apis.Exceptions;
     using ObsaDex.CloudServices.Api.Models.AssetService;

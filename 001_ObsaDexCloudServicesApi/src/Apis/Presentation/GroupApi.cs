@@ -6,7 +6,7 @@ namespace ObsaDex.CloudServices.Api.Apis.Presentation
     using System.Net;
     using System.Threading.Tasks;
 
-    using RestSharp;
+    using global::RestSharp;
 
     using ObsaDex.CloudServices.Api.Apis.Presentation.Model;
     using ObsaDex.CloudServices.Api.OAuth;
@@ -19,7 +19,7 @@ namespace ObsaDex.CloudServices.Api.Apis.Presentation
     public class GroupApi : BaseApi, IGroupApi
     {
         public GroupApi(IOauth2AccessTokenProvider accessTokenProvider, ApiConfig config)
-            : base(accessTokenProvider, config, "api/v1", useObsaDexBearerToken: true)
+            : base(accessTokenProvider, config, "api/v1", needsAuth: true)
         {
         }
 
@@ -93,7 +93,7 @@ namespace ObsaDex.CloudServices.Api.Apis.Presentation
                 .ContinueAndPropagateExceptions(
                     response =>
                     {
-                        this.HandleErrorResponse(response);
+                        HandleErrorResponse(response);
                         return response.Data;
                     });
         }

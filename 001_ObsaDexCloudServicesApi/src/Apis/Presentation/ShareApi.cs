@@ -4,6 +4,7 @@ namespace ObsaDex.CloudServices.Api.Apis.Presentation
     using System.Net;
     using System.Runtime.Serialization;
     using System.Threading.Tasks;
+    using RestSharp = global::RestSharp;
 
     using ObsaDex.CloudServices.Api.OAuth;
     using ObsaDex.CloudServices.Api.Models;
@@ -17,7 +18,7 @@ namespace ObsaDex.CloudServices.Api.Apis.Presentation
     public class ShareApi : BaseApi, IShareApi
     {
         public ShareApi(IOauth2AccessTokenProvider tokenProvider, ApiConfig config)
-            : base(tokenProvider, config, "api/v1", useObsaDexBearerToken: true)
+            : base(tokenProvider, config, "api/v1", needsAuth: true)
         {
         }
 

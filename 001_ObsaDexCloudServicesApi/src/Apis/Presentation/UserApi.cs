@@ -6,7 +6,7 @@ namespace ObsaDex.CloudServices.Api.Apis.Presentation
     using System.Net;
     using System.Threading.Tasks;
 
-    using RestSharp;
+    using global::RestSharp;
 
     using ObsaDex.CloudServices.Api.Apis.Presentation.Model;
     using ObsaDex.CloudServices.Api.OAuth;
@@ -15,7 +15,7 @@ namespace ObsaDex.CloudServices.Api.Apis.Presentation
     public class UserApi : BaseApi, IUserApi
     {
         public UserApi(IOauth2AccessTokenProvider accessTokenProvider, ApiConfig config)
-            : base(accessTokenProvider, config, "api/v1", useObsaDexBearerToken: true)
+            : base(accessTokenProvider, config, "api/v1", needsAuth: true)
         {
         }
 

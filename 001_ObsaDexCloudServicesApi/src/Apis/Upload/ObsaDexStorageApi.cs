@@ -302,7 +302,7 @@ namespace ObsaDex.CloudServices.Api.Apis.Upload
                                                  var buffer = new byte[sizeInBytes];
                                                  stream.Read(buffer, 0, sizeInBytes);
                                                  s.Write(buffer, 0, sizeInBytes);
-                                             }, "chunkData");
+                                             }, "chunkData", sizeInBytes);
             var response = _restClient.Execute(request);
             HandleErrorResponses(response, HttpStatusCode.NoContent);
         }
@@ -330,7 +330,7 @@ namespace ObsaDex.CloudServices.Api.Apis.Upload
                 var buffer = new byte[sizeInBytes];
                 stream.Read(buffer, 0, sizeInBytes);
                 s.Write(buffer, 0, sizeInBytes);
-            }, "chunkData");
+            }, "chunkData", sizeInBytes);
             // Unlike most async calls here, this one goes through plain ExecuteTaskAsync instead
             // of AuthenticateAndExecuteTaskAsync.
             var responseTask = _restClient.ExecuteTaskAsync(request);
@@ -373,7 +373,7 @@ namespace ObsaDex.CloudServices.Api.Apis.Upload
                     var buffer = new byte[chunkSize];
                     chunkCopy.Value.Read(buffer, 0, chunkSize);
                     s.Write(buffer, 0, chunkSize);
-                }, filename);
+                }, filename, chunkCopy.Key.SizeInBytes);
             }
 
             var response = _restClient.Execute(request);
@@ -407,7 +407,7 @@ namespace ObsaDex.CloudServices.Api.Apis.Upload
                     var buffer = new byte[chunkSize];
                     chunkCopy.Value.Read(buffer, 0, chunkSize);
                     s.Write(buffer, 0, chunkSize);
-                }, filename);
+                }, filename, chunkCopy.Key.SizeInBytes);
             }
 
             // Sent without the AuthenticateAndExecuteTaskAsync token step, like the single-chunk
