@@ -1,0 +1,62 @@
+// Stand-in cloud (stands in for the ObsaDex cloud services): builds the one web app that serves
+// every service on one origin, with its state in memory and seeded from seed.json.
+using System.Text.Json;
+
+namespace CloudServices;
+
+public static class CloudApp
+{
+    public static WebApplication Build(string[] args)
+    {
+        var builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory });
+        builder.Logging.SetMinimumLevel(LogLevel.Warning);
+        var app = builder.Build();
+
+        var state = new CloudState(Seed.Load(Path.Combine(AppContext.BaseDirectory, "seed.json")));
+        TokenServer.Map(app, state);
+        return app;
+    }
+}
+
+/// <summary>
+/// What every service shares: the seed, the tokens it issued, and the stored files.
+/// </summary>
+public class CloudState
+{
+    public CloudState(Seed seed)
+    {
+        Seed = seed;
+        Tokens = new TokenStore();
+    }
+
+    public Seed Seed { get; }
+    public TokenStore Tokens { get; }
+
+    public SeedUser User(string obsaDexId) => Seed.Users.FirstOrDefault(u => u.ObsaDexId == obsaDexId);
+}
+
+public class Seed
+{
+    public List<SeedUser> Users { get; set; } = new();
+    public List<SeedClient> Clients { get; set; } = new();
+
+    public static Seed Load(string path) =>
+        JsonSerializer.Deserialize<Seed>(File.ReadAllText(path), new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
+}
+
+public class SeedUser
+{
+    public string ObsaDexId { get; set; }
+    public string Email { get; set; }
+    public string Password { get; set; }
+    public string DisplayName { get; set; }
+    public bool IsActivated { get; set; }
+}
+
+public class SeedClient
+{
+    public string ClientId { get; set; }
+    public string ClientSecret { get; set; }
+    public List<string> Scopes { get; set; } = new();
+    public int TokenLifetimeSeconds { get; set; } = 3600;
+}
