@@ -1,5 +1,6 @@
 // Stand-in cloud (stands in for the ObsaDex cloud services): builds the one web app that serves
 // every service on one origin, with its state in memory and seeded from seed.json.
+using System.Collections.Concurrent;
 using System.Text.Json;
 
 namespace CloudServices;
@@ -10,10 +11,14 @@ public static class CloudApp
     {
         var builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory });
         builder.Logging.SetMinimumLevel(LogLevel.Warning);
+        // Bodies are written with the property names as declared, as the library reads them.
+        builder.Services.ConfigureHttpJsonOptions(o => o.SerializerOptions.PropertyNamingPolicy = null);
+        var state = new CloudState(Seed.Load(Path.Combine(AppContext.BaseDirectory, "seed.json")));
+        builder.Services.AddSingleton(state);
         var app = builder.Build();
 
-        var state = new CloudState(Seed.Load(Path.Combine(AppContext.BaseDirectory, "seed.json")));
         TokenServer.Map(app, state);
+        Storage.Map(app, state);
         return app;
     }
 }
@@ -28,6 +33,8 @@ public class CloudState
         Seed = seed;
         Tokens = new TokenStore();
     }
+
+    public ConcurrentDictionary<string, StoredFile> Files { get; } = new();
 
     public Seed Seed { get; }
     public TokenStore Tokens { get; }

@@ -517,7 +517,7 @@ namespace ObsaDex.CloudServices.Api.Clients.Upload
             {
                 throw new ArgumentException("DestinationId cannot be null or empty.", nameof(destinationId));
             }
-            if (string.IsNullOrWhiteSpace(destinationId))
+            if (string.IsNullOrWhiteSpace(publishId))
             {
                 throw new ArgumentException("PublishId cannot be null or empty.", nameof(publishId));
             }
@@ -547,7 +547,7 @@ namespace ObsaDex.CloudServices.Api.Clients.Upload
             {
                 throw new ArgumentException("DestinationId cannot be null or empty.", nameof(destinationId));
             }
-            if (string.IsNullOrWhiteSpace(destinationId))
+            if (string.IsNullOrWhiteSpace(publishId))
             {
                 throw new ArgumentException("PublishId cannot be null or empty.", nameof(publishId));
             }
