@@ -19,6 +19,7 @@ public static class CloudApp
 
         TokenServer.Map(app, state);
         Storage.Map(app, state);
+        Presentation.Map(app, state);
         return app;
     }
 }
@@ -35,17 +36,48 @@ public class CloudState
     }
 
     public ConcurrentDictionary<string, StoredFile> Files { get; } = new();
+    public ConcurrentDictionary<string, Share> Shares { get; } = new();
+    public ConcurrentDictionary<string, Media> Media { get; } = new();
 
     public Seed Seed { get; }
     public TokenStore Tokens { get; }
 
     public SeedUser User(string obsaDexId) => Seed.Users.FirstOrDefault(u => u.ObsaDexId == obsaDexId);
+
+    public SeedUser UserByEmail(string email) => Seed.Users.FirstOrDefault(u => string.Equals(u.Email, email, StringComparison.OrdinalIgnoreCase));
+}
+
+public static class CloudExtensions
+{
+    /// <summary>
+    /// Answers 401 to a request without a valid bearer token.
+    /// </summary>
+    public static RouteGroupBuilder RequireToken(this RouteGroupBuilder group, CloudState state)
+    {
+        group.AddEndpointFilter(async (context, next) =>
+            state.Tokens.Authenticate(context.HttpContext.Request) == null ? Results.Unauthorized() : await next(context));
+        return group;
+    }
+
+    /// <summary>
+    /// The page of items that starts after the one whose id is from, at most take long.
+    /// </summary>
+    public static IEnumerable<T> Page<T>(this IEnumerable<T> items, Func<T, string> id, string from, int? take)
+    {
+        if (!string.IsNullOrEmpty(from))
+        {
+            items = items.SkipWhile(i => id(i) != from).Skip(1);
+        }
+        return take.HasValue ? items.Take(take.Value) : items;
+    }
 }
 
 public class Seed
 {
     public List<SeedUser> Users { get; set; } = new();
     public List<SeedClient> Clients { get; set; } = new();
+    public List<SeedGroup> Groups { get; set; } = new();
+    public SeedInstance Instance { get; set; }
 
     public static Seed Load(string path) =>
         JsonSerializer.Deserialize<Seed>(File.ReadAllText(path), new JsonSerializerOptions { PropertyNameCaseInsensitive = true });

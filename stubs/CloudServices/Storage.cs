@@ -29,8 +29,7 @@ public static class Storage
         v5.MapGet("/content/{id}", (string id) =>
             files.TryGetValue(id, out var file) ? Results.Bytes(file.Content, file.ContentType ?? "application/octet-stream") : Results.NotFound());
 
-        var authorized = v5.MapGroup("/files").AddEndpointFilter(async (context, next) =>
-            state.Tokens.Authenticate(context.HttpContext.Request) == null ? Results.Unauthorized() : await next(context));
+        var authorized = v5.MapGroup("/files").RequireToken(state);
 
         authorized.MapPost("", async (HttpRequest request) =>
         {
