@@ -20,6 +20,8 @@ public static class CloudApp
         TokenServer.Map(app, state);
         Storage.Map(app, state);
         Presentation.Map(app, state);
+        Assets.Map(app, state);
+        Accounts.Map(app, state);
         return app;
     }
 }
