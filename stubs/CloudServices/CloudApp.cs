@@ -22,6 +22,7 @@ public static class CloudApp
         Presentation.Map(app, state);
         Assets.Map(app, state);
         Accounts.Map(app, state);
+        Quizzes.Map(app, state);
         return app;
     }
 }
@@ -40,6 +41,7 @@ public class CloudState
     public ConcurrentDictionary<string, StoredFile> Files { get; } = new();
     public ConcurrentDictionary<string, Share> Shares { get; } = new();
     public ConcurrentDictionary<string, Media> Media { get; } = new();
+    public ConcurrentDictionary<string, Quiz> Quizzes { get; } = new();
 
     public Seed Seed { get; }
     public TokenStore Tokens { get; }
@@ -80,6 +82,7 @@ public class Seed
     public List<SeedClient> Clients { get; set; } = new();
     public List<SeedGroup> Groups { get; set; } = new();
     public SeedInstance Instance { get; set; }
+    public List<Quiz> Quizzes { get; set; } = new();
 
     public static Seed Load(string path) =>
         JsonSerializer.Deserialize<Seed>(File.ReadAllText(path), new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
