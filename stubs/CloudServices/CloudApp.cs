@@ -23,6 +23,7 @@ public static class CloudApp
         Assets.Map(app, state);
         Accounts.Map(app, state);
         Quizzes.Map(app, state);
+        Captures.Map(app, state);
         return app;
     }
 }
@@ -42,6 +43,7 @@ public class CloudState
     public ConcurrentDictionary<string, Share> Shares { get; } = new();
     public ConcurrentDictionary<string, Media> Media { get; } = new();
     public ConcurrentDictionary<string, Quiz> Quizzes { get; } = new();
+    public ConcurrentDictionary<string, Capture> Captures { get; } = new();
 
     public Seed Seed { get; }
     public TokenStore Tokens { get; }
