@@ -24,6 +24,7 @@ public static class CloudApp
         Accounts.Map(app, state);
         Quizzes.Map(app, state);
         Captures.Map(app, state);
+        Library.Map(app, state);
         return app;
     }
 }
@@ -44,6 +45,10 @@ public class CloudState
     public ConcurrentDictionary<string, Media> Media { get; } = new();
     public ConcurrentDictionary<string, Quiz> Quizzes { get; } = new();
     public ConcurrentDictionary<string, Capture> Captures { get; } = new();
+    public ConcurrentDictionary<string, Publish> Publishes { get; } = new();
+
+    public Publish FindPublish(string destinationId, string publishId) =>
+        publishId != null && Publishes.TryGetValue(publishId, out var publish) && publish.DestinationId == destinationId ? publish : null;
 
     public Seed Seed { get; }
     public TokenStore Tokens { get; }
@@ -85,6 +90,7 @@ public class Seed
     public List<SeedGroup> Groups { get; set; } = new();
     public SeedInstance Instance { get; set; }
     public List<Quiz> Quizzes { get; set; } = new();
+    public List<SeedDestination> Destinations { get; set; } = new();
 
     public static Seed Load(string path) =>
         JsonSerializer.Deserialize<Seed>(File.ReadAllText(path), new JsonSerializerOptions { PropertyNameCaseInsensitive = true });

@@ -60,6 +60,15 @@ public static class Storage
                 }
                 file = new StoredFile { Name = Text(body, "FileName"), ContentType = Text(body, "ContentType"), Content = content, IsComplete = true };
             }
+            else if (Text(body, "DestinationId") != null)
+            {
+                var publish = state.FindPublish(Text(body, "DestinationId"), Text(body, "PublishId"));
+                if (publish == null || !files.TryGetValue(publish.FileId, out var published))
+                {
+                    return Results.NotFound();
+                }
+                file = new StoredFile { Name = published.Name, ContentType = published.ContentType, Content = published.Content, IsComplete = true };
+            }
             else
             {
                 file = new StoredFile { Name = Text(body, "FileName") };
