@@ -25,6 +25,7 @@ public static class CloudApp
         Quizzes.Map(app, state);
         Captures.Map(app, state);
         Library.Map(app, state);
+        Projects.Map(app, state);
         return app;
     }
 }
