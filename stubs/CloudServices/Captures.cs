@@ -20,16 +20,9 @@ public static class Captures
         long order = 0;
         var group = app.MapGroup("/api/v1/captures").RequireToken(state);
 
-        // A user reads and writes only their own captures.
-        string Owner(string id, HttpRequest request)
-        {
-            var caller = state.Tokens.Authenticate(request).UserId;
-            return caller != null && (id == "me" || id == caller) ? caller : null;
-        }
-
         group.MapPost("/{id}/publishes", async (string id, HttpRequest request) =>
         {
-            var owner = Owner(id, request);
+            var owner = state.Owner(id, request);
             if (owner == null)
             {
                 return Results.StatusCode(StatusCodes.Status403Forbidden);
@@ -53,7 +46,7 @@ public static class Captures
         // Listed in the order they were made.
         group.MapGet("/{id}", (string id, int? startIndex, int? take, HttpRequest request) =>
         {
-            var owner = Owner(id, request);
+            var owner = state.Owner(id, request);
             if (owner == null)
             {
                 return Results.StatusCode(StatusCodes.Status403Forbidden);
@@ -64,7 +57,7 @@ public static class Captures
 
         group.MapGet("/{id}/publishes/{publishId}", (string id, string publishId, HttpRequest request) =>
         {
-            if (!captures.TryGetValue(publishId, out var capture) || capture.Owner != Owner(id, request))
+            if (!captures.TryGetValue(publishId, out var capture) || capture.Owner != state.Owner(id, request))
             {
                 return Results.NotFound();
             }
@@ -81,7 +74,7 @@ public static class Captures
         });
 
         group.MapDelete("/{id}/publishes/{publishId}", (string id, string publishId, HttpRequest request) =>
-            captures.TryGetValue(publishId, out var capture) && capture.Owner == Owner(id, request) && captures.TryRemove(publishId, out _)
+            captures.TryGetValue(publishId, out var capture) && capture.Owner == state.Owner(id, request) && captures.TryRemove(publishId, out _)
                 ? Results.NoContent()
                 : Results.NotFound());
     }

@@ -56,6 +56,16 @@ public class CloudState
 
     public SeedUser User(string obsaDexId) => Seed.Users.FirstOrDefault(u => u.ObsaDexId == obsaDexId);
 
+    /// <summary>
+    /// The user that "me" or an id names, when it is the token's own user; a user reads and
+    /// writes only their own captures and library.
+    /// </summary>
+    public string Owner(string id, HttpRequest request)
+    {
+        var caller = Tokens.Authenticate(request)?.UserId;
+        return caller != null && (id == "me" || id == caller) ? caller : null;
+    }
+
     public SeedUser UserByEmail(string email) => Seed.Users.FirstOrDefault(u => string.Equals(u.Email, email, StringComparison.OrdinalIgnoreCase));
 }
 

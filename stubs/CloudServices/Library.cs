@@ -41,14 +41,8 @@ public static class Library
         long order = 0;
         var group = app.MapGroup("/api/v1/library/{id}").RequireToken(state);
 
-        string Owner(string id, HttpRequest request)
-        {
-            var caller = state.Tokens.Authenticate(request).UserId;
-            return caller != null && (id == "me" || id == caller) ? caller : null;
-        }
-
         SeedDestination Destination(string id, string destinationId, HttpRequest request) =>
-            destinations.TryGetValue(destinationId, out var destination) && destination.Owner == Owner(id, request) ? destination : null;
+            destinations.TryGetValue(destinationId, out var destination) && destination.Owner == state.Owner(id, request) ? destination : null;
 
         Publish Find(SeedDestination destination, string publishId) =>
             destination != null && publishes.TryGetValue(publishId, out var publish) && publish.DestinationId == destination.Id ? publish : null;
@@ -62,7 +56,7 @@ public static class Library
 
         group.MapGet("/destinations", (string id, HttpRequest request) =>
         {
-            var owner = Owner(id, request);
+            var owner = state.Owner(id, request);
             return owner == null
                 ? Results.StatusCode(StatusCodes.Status403Forbidden)
                 : Results.Json(destinations.Values.Where(d => d.Owner == owner).OrderBy(d => d.Id)
@@ -127,7 +121,7 @@ public static class Library
         // A job is done when it is next read.
         group.MapGet("/jobs/{jobId}", (string id, string jobId, HttpRequest request) =>
         {
-            if (!jobs.TryGetValue(jobId, out var job) || job.Owner != Owner(id, request))
+            if (!jobs.TryGetValue(jobId, out var job) || job.Owner != state.Owner(id, request))
             {
                 return Results.NotFound();
             }
