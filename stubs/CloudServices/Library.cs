@@ -45,7 +45,7 @@ public static class Library
             destinations.TryGetValue(destinationId, out var destination) && destination.Owner == state.Owner(id, request) ? destination : null;
 
         Publish Find(SeedDestination destination, string publishId) =>
-            destination != null && publishes.TryGetValue(publishId, out var publish) && publish.DestinationId == destination.Id ? publish : null;
+            destination == null ? null : state.FindPublish(destination.Id, publishId);
 
         object Summary(Publish p) => new { p.Id, p.Title, p.Url, p.FileId, p.Date, IsFolder = publishes.Values.Any(c => c.ParentId == p.Id) };
 
