@@ -148,7 +148,7 @@ public static class Presentation
                 return Results.BadRequest();
             }
             var owned = media.Values.Where(m => m.Owner == id).OrderBy(m => m.Posted);
-            return Results.Json(Filter(owned, matchTags).Page(m => m.FileId, from, take).Select(m => Details(request, state, m, null)));
+            return Results.Json(Filter(owned, m => m, matchTags).Page(m => m.FileId, from, take).Select(m => Details(request, state, m, null)));
         });
 
         authorized.MapGet("/user/{id}/groups", (string id, int? take, string from) =>
@@ -171,8 +171,8 @@ public static class Presentation
 
         authorized.MapGet("/group/{id}/media", (string id, int? take, string from, string matchTags, HttpRequest request) => WithGroup(state, id, group =>
         {
-            var inGroup = group.Videos.Where(h => shares.TryGetValue(h, out var s) && media.ContainsKey(s.FileId)).Select(h => media[shares[h].FileId]);
-            return Results.Json(Filter(inGroup, matchTags).Page(m => m.FileId, from, take).Select(m => Details(request, state, m, group)));
+            var inGroup = group.Videos.Where(h => shares.TryGetValue(h, out var s) && media.ContainsKey(s.FileId)).Select(h => (Media: media[shares[h].FileId], Share: shares[h]));
+            return Results.Json(Filter(inGroup, i => i.Media, matchTags).Page(i => i.Media.FileId, from, take).Select(i => Details(request, state, i.Media, group, i.Share)));
         }));
 
         authorized.MapPut("/group/{id}/videos", async (string id, HttpRequest request) =>
@@ -224,18 +224,21 @@ public static class Presentation
         }
     }
 
-    private static IEnumerable<Media> Filter(IEnumerable<Media> items, string matchTags) => matchTags switch
+    private static IEnumerable<T> Filter<T>(IEnumerable<T> items, Func<T, Media> media, string matchTags) => matchTags switch
     {
-        "downloadable" => items.Where(m => m.IsDownloadable),
-        "notdownloadable" => items.Where(m => !m.IsDownloadable),
+        "downloadable" => items.Where(i => media(i).IsDownloadable),
+        "notdownloadable" => items.Where(i => !media(i).IsDownloadable),
         _ => items
     };
 
     private static object ShareResponse(Share share) => new { share.FileId, share.Hash, share.Url, share.Title, share.Privacy };
 
-    private static object Details(HttpRequest request, CloudState state, Media m, SeedGroup group)
+    /// <summary>
+    /// A group's item shows the share that the group holds; an owned video shows its first share.
+    /// </summary>
+    private static object Details(HttpRequest request, CloudState state, Media m, SeedGroup group, Share share = null)
     {
-        var share = state.Shares.Values.FirstOrDefault(s => s.FileId == m.FileId);
+        share ??= state.Shares.Values.FirstOrDefault(s => s.FileId == m.FileId);
         state.Files.TryGetValue(m.FileId, out var file);
         return new
         {

@@ -66,7 +66,7 @@ public static class Quizzes
                 EditUrl = Url(request, quiz, "edit"),
                 ResultsUrl = Url(request, quiz, "results"),
                 MediaUrl = quiz.ShareUrl,
-                CanEdit = true
+                CanEdit = quiz.Owner == state.Tokens.Authenticate(request).UserId
             })
             : notFound);
 

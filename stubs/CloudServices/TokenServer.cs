@@ -111,10 +111,8 @@ public static class TokenServer
                         return Error("invalid_grant");
                     }
                     userId = grant.UserId;
-                    if (scopes.Length == 0)
-                    {
-                        scopes = grant.Scopes;
-                    }
+                    // A refresh keeps to the grant's scopes: all of them, or those asked for that it holds.
+                    scopes = scopes.Length == 0 ? grant.Scopes : scopes.Intersect(grant.Scopes).ToArray();
                     break;
                 case "signin_token":
                     if (!tokens.SignIns.TryRemove(Field("signin_token"), out var signIn) || signIn.Expires < DateTime.UtcNow)

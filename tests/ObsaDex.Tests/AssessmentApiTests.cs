@@ -52,12 +52,14 @@ namespace ObsaDex.Tests
             var api = Api();
             var first = api.CreateAssessment(Model("To transfer")).Id;
             var second = api.CreateAssessment(Model("To transfer async")).Id;
+            Assert.True(api.GetAssessment(first).CanEdit);
 
             api.TransferAssessmentOwnership(first, "u-bob");
             await api.TransferAssessmentOwnershipAsync(second, "u-cat");
 
             Assert.Equal("u-bob", api.GetAssessment(first).ObsaDexId);
             Assert.Equal("u-cat", api.GetAssessment(second).ObsaDexId);
+            Assert.False(api.GetAssessment(first).CanEdit);
         }
 
         [Fact]

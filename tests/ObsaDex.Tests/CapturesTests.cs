@@ -21,7 +21,7 @@ namespace ObsaDex.Tests
         {
             var configuration = new ServerConfiguration("product-client", "product-secret", "MarketplaceApi");
             configuration.SetUsernameAndPassword(Cloud.AnnEmail, Cloud.AnnPassword);
-            configuration.SetBaseUrls(apiBaseUrl ?? Cloud.Url + "/", Cloud.Url, Cloud.Url + "/");
+            configuration.SetBaseUrls(apiBaseUrl ?? Cloud.Url + "/", Cloud.Url + "/", Cloud.Url + "/");
             return configuration;
         }
 

@@ -83,16 +83,20 @@ namespace ObsaDex.Tests
             var shareApi = new ShareApi(ann, Api);
             var downloadable = shareApi.CreateShare(new CreateShareRequest { Title = "d", FileId = Video(ann, "group video", "downloadable") });
             var plain = shareApi.CreateShare(new CreateShareRequest { Title = "p", FileId = Video(ann, "plain group video") });
+            var secondPlain = shareApi.CreateShare(new CreateShareRequest { Title = "p2", FileId = plain.FileId });
 
             Assert.Contains(await groupApi.GetGroupMembersAsync("g-team"), m => m.ObsaDexId == Cloud.AnnId && m.Role == "Admin");
 
             await groupApi.AddMediaToGroupAsync(downloadable.Hash, "g-team");
-            await groupApi.AddMediaToGroupAsync(plain.Hash, "g-team");
+            await groupApi.AddMediaToGroupAsync(secondPlain.Hash, "g-team");
             Assert.Equal(new[] { downloadable.FileId, plain.FileId }, (await groupApi.GetMediaAsync(new GetGroupMediaRequest("g-team"))).Select(m => m.Id));
             Assert.Equal(new[] { plain.FileId }, (await groupApi.GetMediaAsync(new GetGroupMediaRequest("g-team", isDownloadable: false))).Select(m => m.Id));
             Assert.Equal(new[] { plain.FileId }, (await groupApi.GetMediaAsync(new GetGroupMediaRequest("g-team", take: 5, from: downloadable.FileId))).Select(m => m.Id));
             await groupApi.RemoveMediaFromGroupAsync(downloadable.Hash, "g-team");
-            Assert.Equal(new[] { plain.FileId }, (await groupApi.GetMediaAsync(new GetGroupMediaRequest("g-team"))).Select(m => m.Id));
+            var listed = Assert.Single(await groupApi.GetMediaAsync(new GetGroupMediaRequest("g-team")));
+            Assert.Equal(plain.FileId, listed.Id);
+            Assert.Equal(secondPlain.Hash, listed.Hash);
+            Assert.NotNull(listed.AddedToGroupDateTime);
 
             await groupApi.AddMemberToGroupAsync("cat@example.test", "Member", "g-team");
             Assert.Contains(await groupApi.GetGroupMembersAsync("g-team"), m => m.ObsaDexId == "u-cat");

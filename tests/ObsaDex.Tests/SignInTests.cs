@@ -53,9 +53,14 @@ namespace ObsaDex.Tests
             Assert.Equal("tsc.default,tsc.storage.trusted", exchanged.Scope);
 
             var restricted = await api.GetDomainRestrictedSigninTokenAsync("tsc.default");
-            var restrictedToken = await new SignInTokenCredentialTokenProvider(restricted.Token, config).GetAccessTokenAsync();
+            var restrictedProvider = new SignInTokenCredentialTokenProvider(restricted.Token, Cloud.ClientConfig("short-lived-client", "short-lived-secret", "tsc.default", "tsc.storage.trusted"));
+            var restrictedToken = await restrictedProvider.GetAccessTokenAsync();
             Assert.Equal(Cloud.AnnId, restrictedToken.ObsadexId);
             Assert.Equal("tsc.default", restrictedToken.Scope);
+            await Task.Delay(1100);
+            var refreshedRestricted = restrictedProvider.GetAccessToken();
+            Assert.NotEqual(restrictedToken.AccessToken, refreshedRestricted.AccessToken);
+            Assert.Equal("tsc.default", refreshedRestricted.Scope);
 
             foreach (var signIn in new[] { api.GetDomainRestrictedSigninToken(), await api.GetDomainRestrictedSigninTokenAsync(), await api.GetSignInTokenAsync(), api.GetDomainRestrictedSigninToken("tsc.default") })
             {

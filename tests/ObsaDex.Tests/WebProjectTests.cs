@@ -36,7 +36,7 @@ namespace ObsaDex.Tests
             Assert.NotEqual(forced.ETag, checkedUpdate.ETag);
             Assert.Equal("u-bob", checkedUpdate.Owner);
             Assert.Equal(4L, ((IDictionary<string, object>)checkedUpdate.ProjectFileData)["scenes"]);
-            await Assert.ThrowsAsync<WebAssemblyException>(() => api.UpdateProjectAsync(created.Id, forced.ETag, new ProjectUpdateRequest { Name = "stale" }));
+            await Assert.ThrowsAsync<ObjectModifiedException>(() => api.UpdateProjectAsync(created.Id, forced.ETag, new ProjectUpdateRequest { Name = "stale" }));
             Assert.Equal("Retitled", (await api.SetTitleAsync(created.Id, "Retitled")).Name);
 
             await api.DeleteProjectAsync(created.Id);
@@ -68,7 +68,7 @@ namespace ObsaDex.Tests
             otherWriter.ProjectFileData = Data(2);
             await otherWriter.ForceUpdateAsync();
             fetched.ProjectName = "mine";
-            await Assert.ThrowsAsync<WebAssemblyException>(() => fetched.UpdateAsync(ETagOption.RejectIfChanged));
+            await Assert.ThrowsAsync<ObjectModifiedException>(() => fetched.UpdateAsync(ETagOption.RejectIfChanged));
             await fetched.UpdateAsync(ETagOption.AlwaysUpdate);
             await sameProject.RefreshAsync();
             Assert.Equal("mine", sameProject.ProjectName);

@@ -48,7 +48,7 @@ namespace SharedLibrary.Product.Services.Clients
 
         public string GetSignInToken()
         {
-            return new SignInTokenApi(_accessTokenProvider, _serverConfiguration.StsBaseUrl).GetSignInToken().Token;
+            return new SignInTokenApi(_accessTokenProvider, _serverConfiguration.StsBaseUrl.TrimEnd('/')).GetSignInToken().Token;
         }
 
         /// <summary>

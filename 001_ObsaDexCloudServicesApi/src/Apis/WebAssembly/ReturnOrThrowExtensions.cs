@@ -5,8 +5,9 @@ using RestSharp;
 namespace ObsaDex.CloudServices.Api.Apis.WebAssembly
 {
     /// <summary>
-    /// Return a response's data when its status is the expected one, and otherwise throw
-    /// WebAssemblyException with the status and content.
+    /// Return a response's data when its status is the expected one; otherwise throw
+    /// ObjectModifiedException for a refused stale ETag (412) and WebAssemblyException with the
+    /// status and content for any other status.
     /// </summary>
     internal static class ReturnOrThrowExtensions
     {
@@ -24,6 +25,10 @@ namespace ObsaDex.CloudServices.Api.Apis.WebAssembly
 
         public static IRestResponse ReturnOrThrow(this IRestResponse response, HttpStatusCode expected)
         {
+            if (response.StatusCode == HttpStatusCode.PreconditionFailed)
+            {
+                throw new ObjectModifiedException(response.Content);
+            }
             if (response.StatusCode != expected)
             {
                 throw new WebAssemblyException(string.Format("Expected status {0} but got {1} ({2}): {3} {4}",
