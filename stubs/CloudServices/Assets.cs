@@ -2,7 +2,6 @@
 // assets in memory. Reads need no token; writes do.
 using System.Collections.Concurrent;
 using System.Text.Json;
-using System.Text.RegularExpressions;
 
 namespace CloudServices;
 
@@ -51,13 +50,11 @@ public static class Assets
             var inCollection = assets.Values.Where(a => a.CollectionName == collection);
             if (!string.IsNullOrWhiteSpace(filter))
             {
-                var match = Regex.Match(filter.Trim(), @"^(\w+)\s+eq\s+'(.*)'$");
-                var field = match.Success ? typeof(Asset).GetProperties().FirstOrDefault(p => string.Equals(p.Name, match.Groups[1].Value, StringComparison.OrdinalIgnoreCase)) : null;
-                if (field == null)
+                inCollection = inCollection.WhereEquals(filter);
+                if (inCollection == null)
                 {
                     return Results.BadRequest();
                 }
-                inCollection = inCollection.Where(a => Convert.ToString(field.GetValue(a)) == match.Groups[2].Value);
             }
             return Results.Json(inCollection.OrderBy(a => a.Name));
         });

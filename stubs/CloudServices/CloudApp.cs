@@ -2,6 +2,7 @@
 // every service on one origin, with its state in memory and seeded from seed.json.
 using System.Collections.Concurrent;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 
 namespace CloudServices;
 
@@ -57,12 +58,17 @@ public class CloudState
     public SeedUser User(string obsaDexId) => Seed.Users.FirstOrDefault(u => u.ObsaDexId == obsaDexId);
 
     /// <summary>
+    /// The user that the request's bearer token acts for.
+    /// </summary>
+    public string Caller(HttpRequest request) => Tokens.Authenticate(request)?.UserId;
+
+    /// <summary>
     /// The user that "me" or an id names, when it is the token's own user; a user reads and
     /// writes only their own captures and library.
     /// </summary>
     public string Owner(string id, HttpRequest request)
     {
-        var caller = Tokens.Authenticate(request)?.UserId;
+        var caller = Caller(request);
         return caller != null && (id == "me" || id == caller) ? caller : null;
     }
 
@@ -91,6 +97,17 @@ public static class CloudExtensions
             items = items.SkipWhile(i => id(i) != from).Skip(1);
         }
         return take.HasValue ? items.Take(take.Value) : items;
+    }
+
+    /// <summary>
+    /// The items that an OData filter of the form <field> eq '<value>' keeps, or null when the
+    /// filter has another form or names no field of T.
+    /// </summary>
+    public static IEnumerable<T> WhereEquals<T>(this IEnumerable<T> items, string filter)
+    {
+        var match = Regex.Match(filter.Trim(), @"^(\w+)\s+eq\s+'(.*)'$");
+        var field = match.Success ? typeof(T).GetProperties().FirstOrDefault(p => string.Equals(p.Name, match.Groups[1].Value, StringComparison.OrdinalIgnoreCase)) : null;
+        return field == null ? null : items.Where(i => Convert.ToString(field.GetValue(i)) == match.Groups[2].Value);
     }
 }
 

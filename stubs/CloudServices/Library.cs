@@ -47,7 +47,9 @@ public static class Library
         Publish Find(SeedDestination destination, string publishId) =>
             destination == null ? null : state.FindPublish(destination.Id, publishId);
 
-        object Summary(Publish p) => new { p.Id, p.Title, p.Url, p.FileId, p.Date, IsFolder = publishes.Values.Any(c => c.ParentId == p.Id) };
+        bool IsFolder(Publish p) => publishes.Values.Any(c => c.ParentId == p.Id);
+
+        object Summary(Publish p) => new { p.Id, p.Title, p.Url, p.FileId, p.Date, IsFolder = IsFolder(p) };
 
         IResult Listing(string destinationId, string parentId) => Results.Json(new
         {
@@ -85,7 +87,7 @@ public static class Library
 
         group.MapGet("/destinations/{destinationId}/publishes/{publishId}", (string id, string destinationId, string publishId, HttpRequest request) =>
             Find(Destination(id, destinationId, request), publishId) is { } p
-                ? Results.Json(new { p.Id, p.Title, p.Url, p.FileId, p.Date, IsFolder = publishes.Values.Any(c => c.ParentId == p.Id), p.DestinationId })
+                ? Results.Json(new { p.Id, p.Title, p.Url, p.FileId, p.Date, IsFolder = IsFolder(p), p.DestinationId })
                 : Results.NotFound());
 
         // Putting a stored file in a destination makes a publish of it, inside the folder publish

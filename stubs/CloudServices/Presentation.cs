@@ -62,13 +62,12 @@ public static class Presentation
         var media = state.Media;
         var v1 = app.MapGroup("/api/v1");
         var authorized = app.MapGroup("/api/v1").RequireToken(state);
-        string Caller(HttpRequest request) => state.Tokens.Authenticate(request).UserId;
 
         v1.MapGet("/instanceinformation", () => Results.Json(state.Seed.Instance));
 
         authorized.MapGet("/User/Profile", (HttpRequest request) =>
         {
-            var user = state.User(Caller(request));
+            var user = state.User(state.Caller(request));
             return user == null ? Results.Unauthorized() : Results.Json(new { user.Email, user.ObsaDexId });
         });
 

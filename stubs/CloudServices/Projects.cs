@@ -2,7 +2,6 @@
 // memory, each with an ETag that changes on every write.
 using System.Collections.Concurrent;
 using System.Text.Json;
-using System.Text.RegularExpressions;
 
 namespace CloudServices;
 
@@ -50,7 +49,7 @@ public static class Projects
             var project = new Project
             {
                 Name = Storage.Text(body, "Name"),
-                Owner = Storage.Text(body, "Owner") ?? state.Tokens.Authenticate(request).UserId,
+                Owner = Storage.Text(body, "Owner") ?? state.Caller(request),
                 ProjectFileData = Data(body),
                 ServerUrl = Storage.Text(body, "ServerUrl")
             };
@@ -71,13 +70,11 @@ public static class Projects
             var filter = request.Query["$filter"].ToString();
             if (!string.IsNullOrWhiteSpace(filter))
             {
-                var match = Regex.Match(filter.Trim(), @"^(\w+)\s+eq\s+'(.*)'$");
-                var field = match.Success ? typeof(Project).GetProperties().FirstOrDefault(p => string.Equals(p.Name, match.Groups[1].Value, StringComparison.OrdinalIgnoreCase)) : null;
-                if (field == null)
+                found = found.WhereEquals(filter);
+                if (found == null)
                 {
                     return Results.BadRequest();
                 }
-                found = found.Where(p => Convert.ToString(field.GetValue(p)) == match.Groups[2].Value);
             }
             if (int.TryParse(request.Query["$skip"], out var skip))
             {

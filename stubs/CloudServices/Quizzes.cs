@@ -47,7 +47,7 @@ public static class Quizzes
                 StorageMediaId = Storage.Text(body, "StorageMediaId"),
                 ShareUrl = Storage.Text(body, "ShareUrl"),
                 EmbedUrl = Storage.Text(body, "EmbedUrl"),
-                Owner = state.Tokens.Authenticate(request).UserId,
+                Owner = state.Caller(request),
                 MultiplexingHint = request.Headers["tscmultiplexinghint"].FirstOrDefault()
             };
             quizzes[quiz.Id] = quiz;
@@ -66,7 +66,7 @@ public static class Quizzes
                 EditUrl = Url(request, quiz, "edit"),
                 ResultsUrl = Url(request, quiz, "results"),
                 MediaUrl = quiz.ShareUrl,
-                CanEdit = quiz.Owner == state.Tokens.Authenticate(request).UserId
+                CanEdit = quiz.Owner == state.Caller(request)
             })
             : notFound);
 

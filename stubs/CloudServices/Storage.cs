@@ -33,7 +33,7 @@ public static class Storage
 
         authorized.MapPost("", async (HttpRequest request) =>
         {
-            var owner = state.Tokens.Authenticate(request).UserId;
+            var owner = state.Caller(request);
             var body = await JsonDocument.ParseAsync(request.Body);
             var existingId = Text(body, "ExistingFileId");
             var url = Text(body, "Destination");
@@ -85,7 +85,7 @@ public static class Storage
                 return Results.NotFound();
             }
             var body = await JsonDocument.ParseAsync(request.Body);
-            var file = new StoredFile { Name = Text(body, "FileName"), ParentId = parentId, Type = type, Owner = state.Tokens.Authenticate(request).UserId };
+            var file = new StoredFile { Name = Text(body, "FileName"), ParentId = parentId, Type = type, Owner = state.Caller(request) };
             files[file.Id] = file;
             return Results.Json(NewResult(request, file));
         });
