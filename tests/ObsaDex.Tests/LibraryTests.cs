@@ -11,8 +11,6 @@ namespace ObsaDex.Tests
 {
     public class LibraryTests
     {
-        private static readonly HttpClient Http = new HttpClient();
-
         private static LibraryClient Client(string email = Cloud.AnnEmail, string password = Cloud.AnnPassword)
         {
             var configuration = CapturesTests.Configuration();
@@ -80,8 +78,8 @@ namespace ObsaDex.Tests
             var copyAsync = await storage.CreateFileFromDestinationAndPublishIdAsync("d-video", publishId);
 
             Assert.NotEqual(file.Id, copy.Id);
-            Assert.Equal(content, await Http.GetByteArrayAsync(copy.ContentUrl));
-            Assert.Equal(content, await Http.GetByteArrayAsync(copyAsync.ContentUrl));
+            Assert.Equal(content, StorageTests.Read(copy.ContentUrl));
+            Assert.Equal(content, StorageTests.Read(copyAsync.ContentUrl));
         }
 
         [Fact]

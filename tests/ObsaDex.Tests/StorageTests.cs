@@ -21,7 +21,7 @@ namespace ObsaDex.Tests
             return path;
         }
 
-        private static byte[] Read(string url) => Http.GetByteArrayAsync(url).GetAwaiter().GetResult();
+        public static byte[] Read(string url) => Http.GetByteArrayAsync(url).GetAwaiter().GetResult();
 
         [Fact]
         public async Task ChunkedUploadsCompleteWithTheFilesBytes()
