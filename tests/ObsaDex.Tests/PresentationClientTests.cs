@@ -140,6 +140,8 @@ namespace ObsaDex.Tests
             expired.ConfigureAccessTokenProvider(Cloud.InvalidToken());
             Assert.Throws<PresentationUserUnauthorizedException>(() => expired.ValidateUserAndGetProfile());
             await Assert.ThrowsAsync<PresentationUserUnauthorizedException>(() => expired.ValidateUserAndGetProfileAsync());
+            Assert.Throws<PresentApiException>(() => expired.GetRegistrationToken());
+            await Assert.ThrowsAsync<PresentApiException>(() => expired.GetRegistrationTokenAsync());
         }
     }
 }

@@ -99,8 +99,7 @@ namespace ObsaDex.CloudServices.Api.Apis.Presentation
                 request.AddBody(requestBody);
             }
             var response = RestClient.Execute<RegistrationToken>(request);
-            // Only transport or deserialization failures throw here. An error status code with no
-            // exception returns Data, which may be null.
+            // Transport or deserialization failures and error status codes throw here.
             HandleErrors(response);
             return response.Data;
         }
@@ -135,6 +134,10 @@ namespace ObsaDex.CloudServices.Api.Apis.Presentation
             {
                 throw new PresentApiException(
                     $"registration token request failed: {response.ErrorException.Message}", response.ErrorException);
+            }
+            if (!response.IsSuccessful)
+            {
+                throw new PresentApiException($"registration token request failed with status code: {response.StatusCode}");
             }
         }
     }
