@@ -293,14 +293,12 @@ namespace ObsaDex.CloudServices.Api.Apis.Upload
             request.AddUrlSegment("FileId", id);
             request.AddParameter("chunkIndex", chunkIndex, ParameterType.GetOrPost);
             // The body is written lazily when RestSharp sends the request, so the stream must stay
-            // open and positioned until Execute returns. Exactly sizeInBytes bytes are written. If
-            // Read returns fewer bytes, the remaining bytes in the buffer are still sent as zeros.
-            // For example, sizeInBytes 1048576 with 1000 bytes left sends 1000 real bytes followed
-            // by zeros.
+            // open and positioned until Execute returns. Exactly sizeInBytes bytes are written,
+            // read until the buffer is full; only a stream that ends first leaves zeros at the end.
             request.AddFile("chunkData", s =>
                                              {
                                                  var buffer = new byte[sizeInBytes];
-                                                 stream.Read(buffer, 0, sizeInBytes);
+                                                 ReadFully(stream, buffer);
                                                  s.Write(buffer, 0, sizeInBytes);
                                              }, "chunkData", sizeInBytes);
             var response = _restClient.Execute(request);
@@ -328,7 +326,7 @@ namespace ObsaDex.CloudServices.Api.Apis.Upload
             request.AddFile("chunkData", s =>
             {
                 var buffer = new byte[sizeInBytes];
-                stream.Read(buffer, 0, sizeInBytes);
+                ReadFully(stream, buffer);
                 s.Write(buffer, 0, sizeInBytes);
             }, "chunkData", sizeInBytes);
             // Unlike most async calls here, this one goes through plain ExecuteTaskAsync instead
@@ -368,10 +366,10 @@ namespace ObsaDex.CloudServices.Api.Apis.Upload
                 request.AddFile(filename, s =>
                 {
                     // Each chunk writes exactly Key.SizeInBytes bytes from its own stream, padded
-                    // with zeros if that stream returns fewer.
+                    // with zeros only if that stream ends first.
                     var chunkSize = chunkCopy.Key.SizeInBytes;
                     var buffer = new byte[chunkSize];
-                    chunkCopy.Value.Read(buffer, 0, chunkSize);
+                    ReadFully(chunkCopy.Value, buffer);
                     s.Write(buffer, 0, chunkSize);
                 }, filename, chunkCopy.Key.SizeInBytes);
             }
@@ -405,7 +403,7 @@ namespace ObsaDex.CloudServices.Api.Apis.Upload
                 {
                     var chunkSize = chunkCopy.Key.SizeInBytes;
                     var buffer = new byte[chunkSize];
-                    chunkCopy.Value.Read(buffer, 0, chunkSize);
+                    ReadFully(chunkCopy.Value, buffer);
                     s.Write(buffer, 0, chunkSize);
                 }, filename, chunkCopy.Key.SizeInBytes);
             }
@@ -418,6 +416,20 @@ namespace ObsaDex.CloudServices.Api.Apis.Upload
                 HandleErrorResponses(response, HttpStatusCode.NoContent);
                 return true;
             });
+        }
+
+        /// <summary>
+        /// Reads until the buffer is full or the stream ends, because Read may return fewer bytes
+        /// than asked for.
+        /// </summary>
+        private static void ReadFully(IStreamWrap stream, byte[] buffer)
+        {
+            var read = 0;
+            int readThisTime;
+            while (read < buffer.Length && (readThisTime = stream.Read(buffer, read, buffer.Length - read)) > 0)
+            {
+                read += readThisTime;
+            }
         }
         #endregion
 
