@@ -61,6 +61,13 @@ namespace ObsaDex.Tests
             await Assert.ThrowsAnyAsync<OperationCanceledException>(() => client.UploadAsync(new MemoryStream(Bytes(3000)), name, cancellation.Token));
 
             Assert.DoesNotContain(Cloud.State.Files.Values, f => f.Name == name);
+
+            // Cancelled once every batch is sent, while the last is still on its way.
+            var late = Client();
+            using var lateCancellation = new CancellationTokenSource();
+            late.UploadProgressChanged += (s, e) => { if (e.BytesUploaded == e.TotalBytes) lateCancellation.Cancel(); };
+            await Assert.ThrowsAnyAsync<OperationCanceledException>(() => late.UploadAsync(new MemoryStream(Bytes(3000)), name, lateCancellation.Token));
+            Assert.DoesNotContain(Cloud.State.Files.Values, f => f.Name == name);
         }
 
         [Fact]

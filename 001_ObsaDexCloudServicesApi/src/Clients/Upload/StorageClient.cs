@@ -696,7 +696,7 @@ namespace ObsaDex.CloudServices.Api.Clients.Upload
                     // Copies the loop variable so each task captures its own batch.
                     var localBatch = chunkBatch;
                     outstandingUploadTasks.Add(Task.Factory.StartNew(() => localBatch.UploadTo(StorageApi), token)
-                                                   .ContinueWith(antecedent => throttlingSemaphore.Release(), token));
+                                                   .ContinueWith(antecedent => { throttlingSemaphore.Release(); antecedent.GetAwaiter().GetResult(); }, token));
 
                     // Progress counts bytes handed to a task, not bytes confirmed by the service,
                     // so it can run ahead of the real upload. On a retry round it counts from zero
@@ -706,8 +706,15 @@ namespace ObsaDex.CloudServices.Api.Clients.Upload
                 }
 
                 // Any failed batch surfaces here as an AggregateException, ending the upload
-                // attempt.
-                Task.WaitAll(outstandingUploadTasks.ToArray());
+                // attempt; a cancellation surfaces as OperationCanceledException.
+                try
+                {
+                    Task.WaitAll(outstandingUploadTasks.ToArray());
+                }
+                catch (AggregateException) when (token.IsCancellationRequested)
+                {
+                    throw new OperationCanceledException(token);
+                }
             }
         }
 
