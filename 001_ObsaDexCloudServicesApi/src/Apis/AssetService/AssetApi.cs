@@ -64,19 +64,19 @@ namespace ObsaDex.CloudServices.Api.Apis.AssetService {
 
             request.AddHeader("Accept", "application/json");
 
-            var asyncHandle = RestClient.Execute<Asset>(request);
+            var response = RestClient.Execute<Asset>(request);
 
             // Only 200 counts as success. Any other status, including other 2xx codes, becomes
             // UnexpectedServerResponseException.
-            switch (asyncHandle.StatusCode) {
+            switch (response.StatusCode) {
                 case System.Net.HttpStatusCode.NotFound:
-                    throw new ResourceDoesNotExistException(asyncHandle.ToErrorString());
+                    throw new ResourceDoesNotExistException(response.ToErrorString());
 
                 case System.Net.HttpStatusCode.OK:
-                    return asyncHandle.Data;
+                    return response.Data;
 
                 default:
-                    throw new UnexpectedServerResponseException(asyncHandle.ToErrorString());
+                    throw new UnexpectedServerResponseException(response.ToErrorString());
             }
         }
 
@@ -109,10 +109,10 @@ namespace ObsaDex.CloudServices.Api.Apis.AssetService {
 
             // The status mapping runs in the continuation, so its exceptions surface through the
             // returned task.
-            var asyncHandle = RestClient.ExecuteTaskAsync<Asset>(request);
+            var responseTask = RestClient.ExecuteTaskAsync<Asset>(request);
 
             return
-                asyncHandle.ContinueAndPropagateExceptions(
+                responseTask.ContinueAndPropagateExceptions(
                     response => {
                         switch (response.StatusCode) {
                             case System.Net.HttpStatusCode.NotFound:
@@ -158,19 +158,19 @@ namespace ObsaDex.CloudServices.Api.Apis.AssetService {
 
             request.AddHeader("Accept", "application/json");
 
-            var asyncHandle = RestClient.Execute<List<Asset>>(request);
+            var response = RestClient.Execute<List<Asset>>(request);
 
             // A 404 means the collection is missing. An empty collection should come back as 200
             // with an empty list.
-            switch (asyncHandle.StatusCode) {
+            switch (response.StatusCode) {
                 case System.Net.HttpStatusCode.OK:
-                    return asyncHandle.Data;
+                    return response.Data;
 
                 case System.Net.HttpStatusCode.NotFound:
-                    throw new ResourceDoesNotExistException(asyncHandle.ToErrorString());
+                    throw new ResourceDoesNotExistException(response.ToErrorString());
 
                 default:
-                    throw new UnexpectedServerResponseException(asyncHandle.ToErrorString());
+                    throw new UnexpectedServerResponseException(response.ToErrorString());
             }
         }
 
@@ -205,10 +205,10 @@ namespace ObsaDex.CloudServices.Api.Apis.AssetService {
 
             request.AddHeader("Accept", "application/json");
 
-            var asyncHandle = RestClient.ExecuteTaskAsync<List<Asset>>(request);
+            var responseTask = RestClient.ExecuteTaskAsync<List<Asset>>(request);
 
             return
-                asyncHandle.ContinueAndPropagateExceptions(
+                responseTask.ContinueAndPropagateExceptions(
                     response => {
                         switch (response.StatusCode) {
                             case System.Net.HttpStatusCode.OK:
@@ -266,21 +266,21 @@ namespace ObsaDex.CloudServices.Api.Apis.AssetService {
             // so CreateAssetRequest must serialize with it.
             request.AddBody(createRequest);
 
-            var asyncHandle = RestClient.Execute<Asset>(request);
+            var response = RestClient.Execute<Asset>(request);
 
             // A 409 means an asset with this collection and name already exists. Only 200 counts
             // as created, so a 201 would fall through to the default case.
-            switch (asyncHandle.StatusCode) {
+            switch (response.StatusCode) {
                 case System.Net.HttpStatusCode.Unauthorized:
-                    throw new Errors.UnauthorizedException(asyncHandle.ToErrorString());
+                    throw new Errors.UnauthorizedException(response.ToErrorString());
                 case System.Net.HttpStatusCode.NotFound:
-                    throw new ResourceDoesNotExistException(asyncHandle.ToErrorString());
+                    throw new ResourceDoesNotExistException(response.ToErrorString());
                 case System.Net.HttpStatusCode.Conflict:
-                    throw new ResourceAlreadyExistsException(asyncHandle.ToErrorString());
+                    throw new ResourceAlreadyExistsException(response.ToErrorString());
                 case System.Net.HttpStatusCode.OK:
-                    return asyncHandle.Data;
+                    return response.Data;
                 default:
-                    throw new UnexpectedServerResponseException(asyncHandle.ToErrorString());
+                    throw new UnexpectedServerResponseException(response.ToErrorString());
             }
         }
 
@@ -322,10 +322,10 @@ namespace ObsaDex.CloudServices.Api.Apis.AssetService {
             request.AddHeader("Accept", "application/json");
             request.AddBody(createRequest);
 
-            var asyncHandle = RestClient.ExecuteTaskAsync<Asset>(request);
+            var responseTask = RestClient.ExecuteTaskAsync<Asset>(request);
 
             return
-                asyncHandle.ContinueAndPropagateExceptions(
+                responseTask.ContinueAndPropagateExceptions(
                     response => {
                         switch (response.StatusCode) {
                             case System.Net.HttpStatusCode.Unauthorized:
@@ -374,14 +374,14 @@ namespace ObsaDex.CloudServices.Api.Apis.AssetService {
             request.AddHeader("Accept", "application/json");
 
             // The untyped Execute is used because a delete returns no body to deserialize.
-            var asyncHandle = RestClient.Execute(request);
+            var response = RestClient.Execute(request);
 
-            switch (asyncHandle.StatusCode) {
+            switch (response.StatusCode) {
                 case System.Net.HttpStatusCode.Unauthorized:
-                    throw new Errors.UnauthorizedException(asyncHandle.ToErrorString());
+                    throw new Errors.UnauthorizedException(response.ToErrorString());
 
                 case System.Net.HttpStatusCode.NotFound:
-                    throw new ResourceDoesNotExistException(asyncHandle.ToErrorString());
+                    throw new ResourceDoesNotExistException(response.ToErrorString());
 
                 // Only 200 counts as success, so a 204 No Content throws
                 // UnexpectedServerResponseException.
@@ -389,7 +389,7 @@ namespace ObsaDex.CloudServices.Api.Apis.AssetService {
                     return;
 
                 default:
-                    throw new UnexpectedServerResponseException(asyncHandle.ToErrorString());
+                    throw new UnexpectedServerResponseException(response.ToErrorString());
             }
         }
 
@@ -423,10 +423,10 @@ namespace ObsaDex.CloudServices.Api.Apis.AssetService {
 
             // The continuation must return a value, so success returns true, which the caller sees
             // only as a plain Task.
-            var asyncHandle = RestClient.ExecuteTaskAsync(request);
+            var responseTask = RestClient.ExecuteTaskAsync(request);
 
             return
-                asyncHandle.ContinueAndPropagateExceptions(
+                responseTask.ContinueAndPropagateExceptions(
                     response => {
                         switch (response.StatusCode) {
                             case System.Net.HttpStatusCode.Unauthorized:

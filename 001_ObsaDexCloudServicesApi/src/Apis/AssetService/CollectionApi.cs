@@ -78,23 +78,23 @@ namespace ObsaDex.CloudServices.Api.Apis.AssetService
                               };
 
             request.AddHeader("Accept", "application/json");
-            Task<IRestResponse<List<AssetCollection>>> response = RestClient.ExecuteTaskAsync<List<AssetCollection>>(request);
+            Task<IRestResponse<List<AssetCollection>>> responseTask = RestClient.ExecuteTaskAsync<List<AssetCollection>>(request);
             // Status checks run in the continuation, so mapped errors surface through the returned
             // task rather than at this call.
-            return response.ContinueAndPropagateExceptions(response1 =>
+            return responseTask.ContinueAndPropagateExceptions(response =>
                                                            {
-                                                               switch(response1.StatusCode)
+                                                               switch(response.StatusCode)
                                                                {
                                                                    case HttpStatusCode.NotFound:
-                                                                       throw new ResourceDoesNotExistException(response1.ToErrorString());
+                                                                       throw new ResourceDoesNotExistException(response.ToErrorString());
                                                                }
 
-                                                               if(response1.StatusCode != HttpStatusCode.OK)
+                                                               if(response.StatusCode != HttpStatusCode.OK)
                                                                {
-                                                                   throw new UnexpectedServerResponseException(response1.ToErrorString());
+                                                                   throw new UnexpectedServerResponseException(response.ToErrorString());
                                                                }
 
-                                                               return response1.Data;
+                                                               return response.Data;
                                                            });
         }
 
@@ -193,20 +193,20 @@ namespace ObsaDex.CloudServices.Api.Apis.AssetService
             request.AddHeader("Accept", "application/json");
             request.AddBody(createRequest);
 
-            Task<IRestResponse> response = RestClient.ExecuteTaskAsync(request);
-            return response.ContinueAndPropagateExceptions(response1 =>
+            Task<IRestResponse> responseTask = RestClient.ExecuteTaskAsync(request);
+            return responseTask.ContinueAndPropagateExceptions(response =>
                                                            {
-                                                               switch(response1.StatusCode)
+                                                               switch(response.StatusCode)
                                                                {
                                                                    case HttpStatusCode.Unauthorized:
-                                                                       throw new UnauthorizedException(response1.ToErrorString());
+                                                                       throw new UnauthorizedException(response.ToErrorString());
                                                                    case HttpStatusCode.Conflict:
                                                                        throw new ResourceAlreadyExistsException(String.Format("This collection already exists: {0}", createRequest.Name));
                                                                }
 
-                                                               if(response1.StatusCode != HttpStatusCode.OK)
+                                                               if(response.StatusCode != HttpStatusCode.OK)
                                                                {
-                                                                   throw new UnexpectedServerResponseException(response1.ToErrorString());
+                                                                   throw new UnexpectedServerResponseException(response.ToErrorString());
                                                                }
 
                                                                // The value carries no meaning; the continuation
@@ -268,20 +268,20 @@ namespace ObsaDex.CloudServices.Api.Apis.AssetService
 
             request.AddHeader("Accept", "application/json");
 
-            Task<IRestResponse> response = RestClient.ExecuteTaskAsync(request);
-            return response.ContinueAndPropagateExceptions(response1 =>
+            Task<IRestResponse> responseTask = RestClient.ExecuteTaskAsync(request);
+            return responseTask.ContinueAndPropagateExceptions(response =>
                                                            {
-                                                               switch(response1.StatusCode)
+                                                               switch(response.StatusCode)
                                                                {
                                                                    case HttpStatusCode.Unauthorized:
-                                                                       throw new UnauthorizedException(response1.ToErrorString());
+                                                                       throw new UnauthorizedException(response.ToErrorString());
                                                                    case HttpStatusCode.NotFound:
-                                                                       throw new ResourceDoesNotExistException(response1.ToErrorString());
+                                                                       throw new ResourceDoesNotExistException(response.ToErrorString());
                                                                }
 
-                                                               if(response1.StatusCode != HttpStatusCode.OK)
+                                                               if(response.StatusCode != HttpStatusCode.OK)
                                                                {
-                                                                   throw new UnexpectedServerResponseException(response1.ToErrorString());
+                                                                   throw new UnexpectedServerResponseException(response.ToErrorString());
                                                                }
 
                                                                return true;
