@@ -4,8 +4,7 @@ using System.Runtime.Serialization;
 namespace ObsaDex.CloudServices.Api.Apis.Exceptions
 {
     /// <summary>
-    /// The class name differs from its file name; it is meant for bodies that cannot be turned into
-    /// the expected type, but the shown code never raises it.
+    /// Thrown when a response body cannot be turned into the expected type.
     /// </summary>
     [Serializable]
     public class DeserializationFailureException : Exception

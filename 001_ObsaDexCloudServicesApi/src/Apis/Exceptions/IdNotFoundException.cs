@@ -4,8 +4,7 @@ using System.Runtime.Serialization;
 namespace ObsaDex.CloudServices.Api.Apis.Exceptions
 {
     /// <summary>
-    /// The class name differs from its file name; nothing shown here throws it, so its exact
-    /// meaning comes from its callers.
+    /// Meant for an id that is not found; nothing in this library throws it.
     /// </summary>
     [Serializable]
     public class IdNotFoundException : Exception
